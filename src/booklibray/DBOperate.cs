@@ -370,9 +370,8 @@ namespace booklibray
 
             string temp = name;
             // The name column is char(40): longer names become 37 characters plus "...", 40 in
-            // all, so a 45-character name keeps its first 37. A name of exactly 40 is shortened as
-            // well.
-            if (name.Length >= 40)
+            // all, so a 45-character name keeps its first 37.
+            if (name.Length > 40)
             {
                 temp = name.Substring(0, 37) + "...";
             }

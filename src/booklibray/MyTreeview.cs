@@ -335,8 +335,7 @@ namespace booklibray
         /// </summary>
         public void NewBrotherNode()
         {
-            // A node must be selected.
-            if (this.SelectedNode.Parent != null)
+            if (this.SelectedNode != null && this.SelectedNode.Parent != null)
             {
                 NewSubNode(this.SelectedNode.Parent);
             }
@@ -669,11 +668,11 @@ namespace booklibray
             }
             if (tnLastDest != null)
             {
-                // The previous target goes back to red if it is the selected node, otherwise to
-                // the default colour.
+                // The previous target goes back to green if it is the selected node, the colour
+                // OnTreeviewLeave gives it, otherwise to the default colour.
                 if (tnLastDest == SelectedNode)
                 {
-                    tnLastDest.BackColor = Color.Red;
+                    tnLastDest.BackColor = Color.Green;
                 }
                 else
                 {
