@@ -141,13 +141,14 @@ namespace booklibray.Tests
         }
 
         /// <summary>
-        /// Drops data on the control at the given client point, as a drag ending there does.
+        /// Raises OnDragOver or OnDragDrop on the control at the given client point, as a drag
+        /// passing or ending there does.
         /// </summary>
-        public static void Drop(Control target, IDataObject data, Point at)
+        public static void Drag(string on, Control target, IDataObject data, Point at)
         {
             Point p = target.PointToScreen(at);
             DragEventArgs e = new DragEventArgs(data, 0, p.X, p.Y, DragDropEffects.All, DragDropEffects.Move);
-            typeof(Control).GetMethod("OnDragDrop", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, new object[] { e });
+            typeof(Control).GetMethod(on, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, new object[] { e });
         }
 
         public static Point Middle(TreeNode tn)
