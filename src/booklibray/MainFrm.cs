@@ -35,6 +35,7 @@ namespace booklibray
             }
             treeView.ImageList = treeImages;
             treeView.Dock = DockStyle.Fill;
+            // Keeps the selected category visible while the list has the focus.
             treeView.HideSelection = false;
             treeView.MyDatabase = myDBOperate;
             treeView.BuildTreeFromDatabase();
@@ -74,6 +75,7 @@ namespace booklibray
             menu.Items.Add(new ToolStripMenuItem("查看", null,
                 new ToolStripMenuItem("收藏的文档", null, delegate { ShowView(viewStatus.favorite); }),
                 new ToolStripMenuItem("重要的文档", null, delegate { ShowView(viewStatus.important); })));
+
             Panel searchPanel = new Panel();
             searchPanel.Dock = DockStyle.Top;
             searchPanel.Height = 28;
@@ -85,8 +87,9 @@ namespace booklibray
             searchPanel.Controls.Add(searchButton);
 
             Controls.Add(split);
-            Controls.Add(searchPanel);
+            // Set once the split has its size, or Mono scales it with the window.
             split.SplitterDistance = 250;
+            Controls.Add(searchPanel);
             Controls.Add(menu);
             MainMenuStrip = menu;
         }
@@ -159,11 +162,17 @@ namespace booklibray
 
         private void AddBooksClick(object sender, EventArgs e)
         {
-            OpenFileDialog dlg = new OpenFileDialog();
-            dlg.Multiselect = true;
-            if (SelectedCategory() != null && dlg.ShowDialog(this) == DialogResult.OK)
+            if (SelectedCategory() == null)
             {
-                AddBooks(dlg.FileNames);
+                return;
+            }
+            using (OpenFileDialog dlg = new OpenFileDialog())
+            {
+                dlg.Multiselect = true;
+                if (dlg.ShowDialog(this) == DialogResult.OK)
+                {
+                    AddBooks(dlg.FileNames);
+                }
             }
         }
 
