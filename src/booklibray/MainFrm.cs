@@ -41,6 +41,14 @@ namespace booklibray
             treeView.BuildTreeFromDatabase();
             treeView.EnableDragNode();
             treeView.AfterSelect += delegate { ShowView(viewStatus.node); };
+            // Clicking the category that is already selected raises no AfterSelect.
+            treeView.NodeMouseClick += delegate (object sender, TreeNodeMouseClickEventArgs e)
+            {
+                if (e.Node == treeView.SelectedNode && listView.viewstatus != viewStatus.node)
+                {
+                    ShowView(viewStatus.node);
+                }
+            };
 
             listView.Dock = DockStyle.Fill;
             listView.LoadListViewSysIcons();

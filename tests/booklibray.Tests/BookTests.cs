@@ -132,6 +132,21 @@ namespace booklibray.Tests
         }
 
         [Fact]
+        public void ClickingTheSelectedCategoryAfterASearchListsItsBooksAgain()
+        {
+            Add("a", report, notes);
+            Select("Top");
+            Frm.searchBox.Text = "port";
+            Frm.searchButton.PerformClick();
+            Assert.Equal(new[] { "report" }, Listed());
+
+            TreeNode top = Node("Top");
+            TreeNodeMouseClickEventArgs click = new TreeNodeMouseClickEventArgs(top, MouseButtons.Left, 1, Middle(top).X, Middle(top).Y);
+            typeof(TreeView).GetMethod("OnNodeMouseClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Frm.treeView, new object[] { click });
+            Assert.Equal(new[] { "notes", "report" }, Listed().OrderBy(n => n).ToArray());
+        }
+
+        [Fact]
         public void BackupHoldsTheSameRows()
         {
             Add("a", report, notes);
