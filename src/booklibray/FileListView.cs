@@ -236,6 +236,8 @@ namespace booklibray
                    s += "S";
                }
                Item.SubItems.Add(s);
+               // OnItemActivate opens the path held here.
+               Item.ToolTipText = Info.FullName;
 
                this.Items.Add(Item);
            }

@@ -605,10 +605,18 @@ namespace booklibray
                 Point reletivePoint = t.PointToClient(new Point(e.X,e.Y));
                 TreeNode dest = t.GetNodeAt(reletivePoint);
                 // Dropping onto the node itself or onto its current parent changes nothing. The
-                // same holds for dropping onto empty space with a node already at top level.
+                // same holds for dropping onto empty space with a node already at top level, and
+                // onto one of the node's own sub-categories, which would make a cycle.
                 if (dest == tn)
                 {
                     return;
+                }
+                for (TreeNode p = dest; p != null; p = p.Parent)
+                {
+                    if (p == tn)
+                    {
+                        return;
+                    }
                 }
                 // Empty space gives dest null, which MoveTnA2TnB treats as a move to top level.
                 if(dest == null && tn.Parent ==null)

@@ -115,6 +115,11 @@ namespace booklibray.Tests
             Drag("OnDragDrop", Frm.treeView, new DataObject("TreeNodeABC", Node("Child")), new Point(5, Frm.treeView.ClientSize.Height - 5));
             Assert.Equal(new[] { "Top|d|2|normal", "Child|root|1|normal", "Grand|b|2|normal", "Other|root|1|normal" }, StoredAll());
             Assert.Null(Node("Child").Parent);
+
+            // Onto its own sub-category: nothing changes.
+            Drag("OnDragDrop", Frm.treeView, new DataObject("TreeNodeABC", Node("Child")), Middle(Node("Grand")));
+            Assert.Equal(new[] { "Top|d|2|normal", "Child|root|1|normal", "Grand|b|2|normal", "Other|root|1|normal" }, StoredAll());
+            Assert.Same(Node("Child"), Node("Grand").Parent);
         }
     }
 }

@@ -30,6 +30,8 @@ namespace booklibray.Tests
             Assert.Equal("b", helper.GetSingleObject("select name from books where filepath = '/b'"));
             Assert.True(helper.IsRecordExist("filepath", "/a", "books"));
             Assert.False(helper.IsRecordExist("filepath", "/c", "books"));
+            Assert.True(helper.IsRecordExist("name,filepath", "a,/a", "books"));
+            Assert.False(helper.IsRecordExist("name,filepath", "b,/a", "books"));
         }
 
         [Fact]

@@ -59,6 +59,10 @@ namespace booklibray.Tests
             Assert.Equal(new[] { "☆ papers", "dir", "--", Dir }, items[1].SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text));
             Assert.Equal(new[] { "report", ".pdf", "2 Kb", Dir }, items[2].SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text));
             Assert.Equal(new[] { Color.Black, Color.Black, Color.Red }, items.Select(i => i.ForeColor));
+
+            // A folder's listing keeps each file's path for opening it.
+            Frm.listView.ShowFiles(Dir);
+            Assert.Equal(new[] { report }, Frm.listView.Items.Cast<ListViewItem>().Select(i => i.ToolTipText));
         }
 
         [Fact]

@@ -69,13 +69,14 @@ namespace Sylevex.SQLHelper
         /// </summary>
         /// <param name="uniqueKey">The only field of table ,if have more fields ,link with "," (Example.ID)</param>
         /// <param name="table">The table name which is queried</param>
-        /// <param name="keyValue">The only value of unique key</param>
+        /// <param name="keyValue">The only value of unique key; for more fields, their values linked with "," in the same order</param>
         /// <returns>True if the record exists in database, otherwise false</returns>
         public bool IsRecordExist(string uniqueKey, string keyValue, string table)
         {
             // Only the key value is bound as a parameter; the column and table names are joined
-            // into the statement text as given.
-            string sqlSelect = "select  " + uniqueKey + " from " + table + " where " + uniqueKey + " = @keyValue";
+            // into the statement text as given. Several fields are compared as their values linked
+            // with ",".
+            string sqlSelect = "select  " + uniqueKey + " from " + table + " where " + uniqueKey.Replace(",", " || ',' || ") + " = @keyValue";
             object ob;
             using (SQLiteConnection conn = new SQLiteConnection(conString))
             using (SQLiteCommand cmd = new SQLiteCommand(sqlSelect, conn))
@@ -115,8 +116,10 @@ namespace Sylevex.SQLHelper
                 {
                     // Each command runs on the connection of the open transaction; any
                     // SQLiteException rolls back every earlier statement in the list.
-                    SQLiteCommand cmd = new SQLiteCommand(strsql,conn);
-                    count += cmd.ExecuteNonQuery();
+                    using (SQLiteCommand cmd = new SQLiteCommand(strsql,conn))
+                    {
+                        count += cmd.ExecuteNonQuery();
+                    }
                 }
                 tx.Commit();
                 result = true;
