@@ -607,10 +607,6 @@ namespace booklibray
                 // Dropping onto the node itself or onto its current parent changes nothing. The
                 // same holds for dropping onto empty space with a node already at top level, and
                 // onto one of the node's own sub-categories, which would make a cycle.
-                if (dest == tn)
-                {
-                    return;
-                }
                 for (TreeNode p = dest; p != null; p = p.Parent)
                 {
                     if (p == tn)
