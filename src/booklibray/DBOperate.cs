@@ -224,13 +224,13 @@ namespace booklibray
                     intvalue |= uImportant;  //添加uImportant
                     break;
                 case "unimportant":
-                    intvalue = (int)(intvalue & (~uImportant)); //去掉uImportant
+                    intvalue = intvalue & ~uImportant; //去掉uImportant
                     break;
                 case "favorite":
                     intvalue |= uFavorite;  //添加uFavorite
                     break;
                 case "unfavorite":
-                    intvalue = (int)(intvalue & (~uFavorite)); //去掉uFavorite
+                    intvalue = intvalue & ~uFavorite; //去掉uFavorite
                     break;
             }
             return intvalue;
