@@ -280,7 +280,7 @@ namespace booklibray
                 string guidA = tnA.Tag.ToString().Trim();
                 myDBOperate.UpdateParentNodeGuid("root", guidA);
                 int depthA = 1;
-                myDBOperate.UpdateNodeDepth(1, guidA);
+                myDBOperate.UpdateNodeDepth(depthA, guidA);
                 UpdateSubNodesDepth(tnA, depthA);
             }
         }
